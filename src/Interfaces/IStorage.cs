@@ -1,0 +1,15 @@
+/*
+ * Saves or updates Payment records and finds one by its transaction Guid.
+ */
+using System;
+using Brarovo.Front.Api.VerifonePaymentPlugin.Storages.Models;
+
+namespace Brarovo.Front.Api.VerifonePaymentPlugin.Interfaces
+{
+    internal interface IStorage
+    {
+        void SaveOrUpdate(Payment payment);
+
+        Payment GetPaymentByTransactionId(Guid transactionId);
+    }
+}

@@ -1,0 +1,7 @@
+namespace Brarovo.Front.Api.VerifonePaymentPlugin.Service.Project
+{
+    internal class GlobalConst
+    {
+        internal const string NamePlugin = "VerifonePaymentPlugin";
+    }
+}
