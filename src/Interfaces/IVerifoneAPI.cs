@@ -4,7 +4,7 @@
  */
 using System;
 using System.Collections.Generic;
-using CardPay.PosApi;
+using static CardPay.PosApi;
 using Brarovo.Front.Api.UI;
 using Brarovo.Front.Api.VerifonePaymentPlugin.Enums;
 using Brarovo.Front.Api.VerifonePaymentPlugin.Models;

@@ -8,7 +8,7 @@
  */
 using System;
 using System.Linq;
-using CardPay.PosApi;
+using static CardPay.PosApi;
 using Newtonsoft.Json;
 using Brarovo.Front.Api.Data.Cheques;
 using Brarovo.Front.Api.VerifonePaymentPlugin.Extensions;
