@@ -103,9 +103,9 @@ namespace Brarovo.Front.Api.Attributes
     [AttributeUsage(AttributeTargets.Class)]
     public sealed class PluginLicenseModuleIdAttribute : Attribute
     {
-        public PluginLicenseModuleIdAttribute(int moduleId) => ModuleId = moduleId;
-
-        public int ModuleId { get; }
+        public PluginLicenseModuleIdAttribute(int moduleId)
+        {
+        }
     }
 }
 
@@ -121,9 +121,9 @@ namespace Brarovo.Front.Api.Exceptions
 
     public class PaymentActionFailedException : Exception
     {
-        public PaymentActionFailedException(string message, bool retry) : base(message) => Retry = retry;
-
-        public bool Retry { get; }
+        public PaymentActionFailedException(string message, bool retry) : base(message)
+        {
+        }
     }
 }
 

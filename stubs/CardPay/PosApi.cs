@@ -123,7 +123,7 @@ namespace CardPay
             }
         }
 
-        public Response posReceive(int timeout)
+        public virtual Response posReceive(int timeout)
         {
             lock (_lock)
             {
@@ -134,7 +134,7 @@ namespace CardPay
             }
         }
 
-        public Parameters posGetAll()
+        public virtual Parameters posGetAll()
         {
             lock (_lock) return _current;
         }

@@ -257,7 +257,7 @@ namespace FrontHost
         public void Error(string message)
         {
             Write("ERROR", message);
-            Console.Error.WriteLine("log error: " + message);
+            Console.Error.WriteLine("log error: " + message.Split('\n')[0]);
         }
 
         public void Error(string message, Exception exception) => Error(message + " " + exception);
