@@ -78,13 +78,13 @@ namespace Brarovo.Front.Api.VerifonePaymentPlugin.Tests
 
         private sealed class FakeApi : IVerifoneAPI
         {
-            internal readonly List<MerchantSettings> Merchants = new List<MerchantSettings>();
+            internal readonly List<string> MerchantIds = new List<string>();
 
             public bool Action(Dictionary<string, string> posSetParameters, MerchantSettings merchantSettings, PosApi.Action posApiAction,
                 IViewManager viewManager, out Result result, out string error)
             {
-                Merchants.Add(merchantSettings);
-                if (Merchants.Count == 1 && posApiAction == PosApi.Action.REPORT_Periodical)
+                MerchantIds.Add(posSetParameters[POS_MERCHANT_ID]);
+                if (MerchantIds.Count == 1 && posApiAction == PosApi.Action.REPORT_Periodical)
                     throw new InvalidOperationException("terminal fault");
                 result = null;
                 error = string.Empty;
@@ -99,7 +99,7 @@ namespace Brarovo.Front.Api.VerifonePaymentPlugin.Tests
                 _host.Answers.Enqueue(answer);
             new PaymentManager(api, new SettingsProvider(), new PluginContextWrapper())
                 .Pay(1m, PosApi.Action.actPurchaseReader, _host, new TestHost(pointOfSale), out _, out _);
-            return api.Merchants.Single().MerchantId;
+            return api.MerchantIds.Single();
         }
 
         [Fact]
@@ -122,7 +122,7 @@ namespace Brarovo.Front.Api.VerifonePaymentPlugin.Tests
             var api = new FakeApi();
 
             Assert.True(new ReportManager(api, new PluginContextWrapper(), new SettingsProvider()).SummaryReport(out _, out _));
-            Assert.Equal(new[] { "M0000002", "M0000003" }, api.Merchants.Select(x => x.MerchantId));
+            Assert.Equal(new[] { "M0000002", "M0000003" }, api.MerchantIds);
         }
 
         /// <summary>The terminal stand-in, with its replies scripted where no input can give them.</summary>
