@@ -67,87 +67,71 @@ namespace CardPay
         private readonly Dictionary<string, Terminal> _terminals = new Dictionary<string, Terminal>();
         private readonly Dictionary<string, string> _set = new Dictionary<string, string>();
         private readonly Queue<KeyValuePair<Response, Parameters>> _queue = new Queue<KeyValuePair<Response, Parameters>>();
-        private readonly object _lock = new object();
         private string _connection, _logPath;
         private Parameters _current = new Parameters();
 
         public bool posOpen(string connection, string logPath)
         {
-            lock (_lock)
-            {
-                var c = (connection ?? "").Trim();
-                if (c.Length == 0 || c.Equals("COM", StringComparison.OrdinalIgnoreCase)) return false;
-                _connection = c;
-                _logPath = logPath;
-                _set.Clear();
-                _queue.Clear();
-                _current = new Parameters();
-                return true;
-            }
+            var c = (connection ?? "").Trim();
+            if (c.Length == 0 || c.Equals("COM", StringComparison.OrdinalIgnoreCase)) return false;
+            _connection = c;
+            _logPath = logPath;
+            _set.Clear();
+            _queue.Clear();
+            _current = new Parameters();
+            return true;
         }
 
         public bool posSet(string name, string value)
         {
-            lock (_lock)
-            {
-                if (_connection == null) return false;
-                _set[name ?? ""] = value ?? "";
-                return true;
-            }
+            if (_connection == null) return false;
+            _set[name ?? ""] = value ?? "";
+            return true;
         }
 
         public bool posSend(Action action)
         {
-            lock (_lock)
+            if (_connection == null) return false;
+            Terminal t;
+            if (!_terminals.TryGetValue(_connection, out t)) _terminals[_connection] = t = new Terminal();
+            var now = DateTime.Now;
+            var reply = new Parameters();
+            var codes = new List<string>();
+            var final = Work(action, t, now, reply);
+            if (action == Action.actPurchaseReader || action == Action.actRefundReader)
             {
-                if (_connection == null) return false;
-                Terminal t;
-                if (!_terminals.TryGetValue(_connection, out t)) _terminals[_connection] = t = new Terminal();
-                var now = DateTime.Now;
-                var reply = new Parameters();
-                var codes = new List<string>();
-                var final = Work(action, t, now, reply);
-                if (action == Action.actPurchaseReader || action == Action.actRefundReader)
-                {
-                    var sign = final == Response.OK ? "Please sign the slip" : "Declined";
-                    codes.Add("PROGRESS (Insert or tap card)");
-                    _queue.Enqueue(Pair(Response.PROGRESS, "Insert or tap card"));
-                    codes.Add("SIGNATURE (" + sign + ")");
-                    _queue.Enqueue(Pair(Response.SIGNATURE, sign));
-                }
-                codes.Add(final.ToString());
-                reply.Add("response", final.ToString());
-                _queue.Enqueue(new KeyValuePair<Response, Parameters>(final, reply));
-                Log(now, action, codes, reply);
-                return true;
+                var sign = final == Response.OK ? "Please sign the slip" : "Declined";
+                codes.Add("PROGRESS (Insert or tap card)");
+                _queue.Enqueue(Pair(Response.PROGRESS, "Insert or tap card"));
+                codes.Add("SIGNATURE (" + sign + ")");
+                _queue.Enqueue(Pair(Response.SIGNATURE, sign));
             }
+            codes.Add(final.ToString());
+            reply.Add("response", final.ToString());
+            _queue.Enqueue(new KeyValuePair<Response, Parameters>(final, reply));
+            Log(now, action, codes, reply);
+            return true;
         }
 
         public virtual Response posReceive(int timeout)
         {
-            lock (_lock)
-            {
-                if (_queue.Count == 0) { _current = new Parameters(); return Response.ERROR; }
-                var next = _queue.Dequeue();
-                _current = next.Value;
-                return next.Key;
-            }
+            if (_queue.Count == 0) { _current = new Parameters(); return Response.ERROR; }
+            var next = _queue.Dequeue();
+            _current = next.Value;
+            return next.Key;
         }
 
         public virtual Parameters posGetAll()
         {
-            lock (_lock) return _current;
+            return _current;
         }
 
         public bool posClose()
         {
-            lock (_lock)
-            {
-                _connection = null;
-                _set.Clear();
-                _queue.Clear();
-                return true;
-            }
+            _connection = null;
+            _set.Clear();
+            _queue.Clear();
+            return true;
         }
 
         private static KeyValuePair<Response, Parameters> Pair(Response code, string message)
