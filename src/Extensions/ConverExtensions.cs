@@ -1,6 +1,6 @@
 /*
  * Converts a money amount to an integer count of minor units as a string, and multiplies an int by
- * a fixed factor of 10000.
+ * 1000, seconds to milliseconds.
  */
 namespace Brarovo.Front.Api.VerifonePaymentPlugin.Extensions
 {
@@ -10,7 +10,7 @@ namespace Brarovo.Front.Api.VerifonePaymentPlugin.Extensions
     internal static class ConverExtensions
     {
         private const int ToCoins = 100;
-        private const int ToMilliSeconds = 10000;
+        private const int ToMilliSeconds = 1000;
         //Sale копейки -> различные валюты
         internal static string ConvertMoneyIntoCoins(this decimal value)
         {
@@ -21,7 +21,7 @@ namespace Brarovo.Front.Api.VerifonePaymentPlugin.Extensions
 
         internal static int ConvertToMilliSeconds(this int value)
         {
-            // For example, 3 gives 30000. An input above 214748 wraps in the default unchecked
+            // For example, 3 gives 3000. An input above 2147483 wraps in the default unchecked
             // context.
             return value * ToMilliSeconds;
         }

@@ -130,6 +130,7 @@ namespace Brarovo.Front.Api.VerifonePaymentPlugin.Tests
         {
             private readonly Queue<(Response, Parameters)> _replies = new Queue<(Response, Parameters)>();
             private Parameters _current;
+            internal int Timeout;
 
             internal ScriptedPosApi Reply(Response response, params string[] fields)
             {
@@ -143,6 +144,7 @@ namespace Brarovo.Front.Api.VerifonePaymentPlugin.Tests
             public override Response posReceive(int timeout)
             {
                 Response response;
+                Timeout = timeout;
                 (response, _current) = _replies.Dequeue();
                 return response;
             }
@@ -159,10 +161,14 @@ namespace Brarovo.Front.Api.VerifonePaymentPlugin.Tests
         {
             Assert.False(Exchange(new PosApi(), "", out _, out var error));
             Assert.Equal(Resource.UnableToOpenConnection + " .", error);
+            Assert.False(Exchange(null, "127.0.0.1", out _, out error));
+            Assert.Equal(Resource.UnableToOpenAConnection, error);
 
-            Assert.True(Exchange(new ScriptedPosApi().Reply(Response.PROGRESS).Reply(Response.SIGNATURE, "msg_body", "Sign here")
-                .Reply(Response.OK, "rrn", "555"), "127.0.0.1", out var result, out _));
+            var terminal = new ScriptedPosApi().Reply(Response.PROGRESS).Reply(Response.SIGNATURE, "msg_body", "Sign here")
+                .Reply(Response.OK, "rrn", "555");
+            Assert.True(Exchange(terminal, "127.0.0.1", out var result, out _));
             Assert.Equal("555", result.Rrn);
+            Assert.Equal(3000, terminal.Timeout);
             Assert.Equal(new[] { "Sign here" }, _host.Progress);
 
             Assert.False(Exchange(new ScriptedPosApi().Reply(Response.CANCEL, "msg_body", "Declined"), "127.0.0.1", out result, out error));

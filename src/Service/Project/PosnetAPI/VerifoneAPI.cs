@@ -321,7 +321,7 @@ namespace Brarovo.Front.Api.VerifonePaymentPlugin.Service.Project.PosnetAPI
         private bool Closed()
         {
             _log.DebugInfo("Start");
-            var result = _posApi.posClose();
+            var result = _posApi?.posClose() ?? false;
             _log.DebugInfo("Finished result is", result);
 
             return result;
