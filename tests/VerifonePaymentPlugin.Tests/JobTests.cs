@@ -125,15 +125,19 @@ namespace Brarovo.Front.Api.VerifonePaymentPlugin.Tests
         {
             Settings.Default["UsePOS_MAC_KEY"] = true;
             Settings.Default["POS_MAC_KEY"] = "K-42";
+            Settings.Default["UseMultiTerminalMerchantId"] = true;
             using (new VerifonePaymentPlugin())
             {
+                _host.Answers.Enqueue("Bar terminal");
                 Pay(3m);
                 _host.Answers.Enqueue(new NumberInputDialogResult(1));
                 _host.Click(Resource.CopyReceiptByNumber);
                 _host.Click(Resource.CopyReceiptByNumber);
 
-                Assert.Contains("set trans_receipt = 1\n  set mac_key = K-42\n  codes: OK", _host.TerminalLog);
-                Assert.Equal(new[] { Resource.OperationWasCanceled }, _host.Popups);
+                // The first terminal has no receipt 1: its failure is shown though the second prints it.
+                Assert.Contains("127.0.0.2 CopyCloseDay\n  set trans_receipt = 1\n  set mac_key = K-42\n  codes: CANCEL", _host.TerminalLog);
+                Assert.Contains("COM3 CopyCloseDay\n  set trans_receipt = 1\n  set mac_key = K-42\n  codes: OK", _host.TerminalLog);
+                Assert.Equal(new[] { Resource.OperationWasCanceled, Resource.OperationWasCanceled }, _host.Popups);
             }
         }
 

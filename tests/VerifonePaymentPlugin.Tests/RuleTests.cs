@@ -121,8 +121,9 @@ namespace Brarovo.Front.Api.VerifonePaymentPlugin.Tests
             Settings.Default["UseMultiTerminalMerchantId"] = true;
             var api = new FakeApi();
 
-            Assert.True(new ReportManager(api, new PluginContextWrapper(), new SettingsProvider()).SummaryReport(out _, out _));
+            Assert.False(new ReportManager(api, new PluginContextWrapper(), new SettingsProvider()).SummaryReport(out _, out var error));
             Assert.Equal(new[] { "M0000002", "M0000003" }, api.MerchantIds);
+            Assert.Equal("terminal fault", error);
         }
 
         /// <summary>The terminal stand-in, with its replies scripted where no input can give them.</summary>

@@ -61,10 +61,18 @@ namespace Brarovo.Front.Api.VerifonePaymentPlugin.Service.Project.PosnetAPI
             resultReport = false;
             result = null;
             error = string.Empty;
+            var failed = false;
             foreach (var merchantSettings in _settingsProvider.GetMerchantSettings())
             {
-                resultReport = _baseAPI.Action(posSetParameters, merchantSettings, action, viewManager, out result, out error);
-                _log.DebugInfo("Finished resultReport is", resultReport);
+                var merchantReport = _baseAPI.Action(posSetParameters, merchantSettings, action, viewManager, out var merchantResult, out var merchantError);
+                if (!failed)
+                {
+                    resultReport = merchantReport;
+                    result = merchantResult;
+                    error = merchantError;
+                    failed = !merchantReport;
+                }
+                _log.DebugInfo("Finished resultReport is", merchantReport);
             }
         }
     }

@@ -80,10 +80,10 @@ namespace Brarovo.Front.Api.VerifonePaymentPlugin.Service.Project.PosnetAPI
         }
 
         /// <summary>
-        /// Runs the action on every merchant from GetMerchantSettings, overwriting resultReport,
-        /// result and error on each pass, so the caller sees only the last terminal's outcome. For
-        /// example, with two terminals where the first succeeds and the second fails, false is
-        /// returned. With no merchants, it returns false with a null result and an empty error.
+        /// Runs the action on every merchant from GetMerchantSettings. The caller sees the first
+        /// failing terminal's outcome, or the last terminal's when all succeed. For example, with
+        /// two terminals where either one fails, false is returned. With no merchants, it returns
+        /// false with a null result and an empty error.
         /// </summary>
         private void DoAction(IViewManager viewManager, PosApi.Action action, out Result result, out string error,
             Dictionary<string, string> posSetParameters, out bool resultReport)
@@ -91,13 +91,21 @@ namespace Brarovo.Front.Api.VerifonePaymentPlugin.Service.Project.PosnetAPI
             resultReport = false;
             result = null;
             error = string.Empty;
+            var failed = false;
 
             foreach (var merchant in this._settingsProvider.GetMerchantSettings())
             {
-                resultReport = this._baseAPI.Action(posSetParameters, merchant,
-                   action, viewManager, out result, out error);
+                var merchantReport = this._baseAPI.Action(posSetParameters, merchant,
+                   action, viewManager, out var merchantResult, out var merchantError);
+                if (!failed)
+                {
+                    resultReport = merchantReport;
+                    result = merchantResult;
+                    error = merchantError;
+                    failed = !merchantReport;
+                }
 
-                this._log.DebugInfo("Finished resultReport is", resultReport);
+                this._log.DebugInfo("Finished resultReport is", merchantReport);
             }
         }
     }

@@ -56,6 +56,7 @@ namespace Brarovo.Front.Api.VerifonePaymentPlugin.Service.Project.PosnetAPI
             resultReport = false;
             error = string.Empty;
             result = null;
+            var failed = false;
             foreach (var merchantSettings in _settingsProvider.GetMerchantSettings())
             {
                 try
@@ -63,12 +64,26 @@ namespace Brarovo.Front.Api.VerifonePaymentPlugin.Service.Project.PosnetAPI
                     var parameters = new Dictionary<string, string>();
                     parameters.AddRange(posSetParameters);
                     parameters.Add(PosApi.POS_MERCHANT_ID, merchantSettings.MerchantId);
-                    resultReport = _baseAPI.Action(parameters, merchantSettings, action, null, out result, out error);
-                    _log.DebugInfo("resultReport is:", resultReport);
+                    var merchantReport = _baseAPI.Action(parameters, merchantSettings, action, null, out var merchantResult, out var merchantError);
+                    if (!failed)
+                    {
+                        resultReport = merchantReport;
+                        result = merchantResult;
+                        error = merchantError;
+                        failed = !merchantReport;
+                    }
+                    _log.DebugInfo("resultReport is:", merchantReport);
                 }
                 catch (Exception e)
                 {
                     _log.DebugError(e);
+                    if (!failed)
+                    {
+                        resultReport = false;
+                        result = null;
+                        error = e.Message;
+                        failed = true;
+                    }
                 }
             }
 

@@ -93,6 +93,7 @@ namespace Brarovo.Front.Api.VerifonePaymentPlugin.Service.Project.PosnetAPI
             resultReport = false;
             error = string.Empty;
             result = null;
+            var failed = false;
 
             foreach (var merchantSettings in _settingsProvider.GetMerchantSettings())
             {
@@ -104,17 +105,31 @@ namespace Brarovo.Front.Api.VerifonePaymentPlugin.Service.Project.PosnetAPI
                     nextPosMerchantParameters.AddRange(posSetParameters);
                     nextPosMerchantParameters.Add(PosApi.POS_MERCHANT_ID, merchantSettings.MerchantId);
 
-                    // Each iteration overwrites result, error and resultReport, so the caller sees
-                    // the outcome of the last merchant whose call returned.
-                    resultReport = _baseAPI.Action(nextPosMerchantParameters, merchantSettings, action, null, out result, out error);
+                    // The caller sees the first failing merchant's outcome, or the last one's when
+                    // all succeed: a later success does not hide an earlier failure.
+                    var merchantReport = _baseAPI.Action(nextPosMerchantParameters, merchantSettings, action, null, out var merchantResult, out var merchantError);
+                    if (!failed)
+                    {
+                        resultReport = merchantReport;
+                        result = merchantResult;
+                        error = merchantError;
+                        failed = !merchantReport;
+                    }
 
-                    _log.DebugInfo($"{nameof(resultReport)} is:", resultReport);
+                    _log.DebugInfo($"{nameof(resultReport)} is:", merchantReport);
                 }
                 catch (System.Exception e)
                 {
-                    // A failure for one merchant is only logged, and the loop goes on with the
-                    // next one.
+                    // A failure for one merchant is logged and counts as that merchant's outcome,
+                    // and the loop goes on with the next one.
                     _log.DebugError(e);
+                    if (!failed)
+                    {
+                        resultReport = false;
+                        result = null;
+                        error = e.Message;
+                        failed = true;
+                    }
                 }
             }
 
