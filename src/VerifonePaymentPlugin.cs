@@ -67,8 +67,9 @@ namespace Brarovo.Front.Api.VerifonePaymentPlugin
             }
             catch (Exception e)
             {
-                PluginContext.Operations.AddErrorMessage(Resource.PluginFailedToStart + ". " + GlobalConst.NamePlugin,
-                    GlobalConst.NamePlugin);
+                // A licence or settings failure shows its own message after the generic text.
+                PluginContext.Operations.AddErrorMessage(Resource.PluginFailedToStart + ". " + GlobalConst.NamePlugin
+                    + (e is PluginSettingsException ? ": " + e.Message : string.Empty), GlobalConst.NamePlugin);
                 PluginLog.DebugError(PluginContext.Log, "Plugin not started  ERROR", e);
                 // Asks the host to stop the plugin after the failure has been shown and logged.
                 PluginContext.Shutdown();

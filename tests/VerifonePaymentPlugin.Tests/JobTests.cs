@@ -59,7 +59,7 @@ namespace Brarovo.Front.Api.VerifonePaymentPlugin.Tests
             Settings.Default[setting] = value;
             new VerifonePaymentPlugin().Dispose();
 
-            Assert.Equal(new[] { Resource.PluginFailedToStart + ". VerifonePaymentPlugin" }, _host.Errors);
+            Assert.Equal(new[] { Resource.PluginFailedToStart + ". VerifonePaymentPlugin: " + reason }, _host.Errors);
             Assert.Contains(_host.Log, x => x.Contains("Plugin not started") && x.Contains(reason));
             Assert.True(_host.ShutdownRequested);
             Assert.Empty(_host.Registered);
