@@ -2,7 +2,7 @@
  * Keeps payment records in an embedded SQL Server Compact file. The file sits under the host's
  * data storage directory, in a subfolder named after the assembly. The constructor fixes the path
  * and connection string and creates the database when the file is missing. After that, each save
- * or lookup opens a short-lived data context on a new connection and disposes it when done.
+ * or lookup opens a short-lived data context on a new connection and disposes both when done.
  */
 using System;
 using System.Data.SqlServerCe;
@@ -94,6 +94,7 @@ namespace Brarovo.Front.Api.VerifonePaymentPlugin.Storages
         {
             _log.Info("Started restoring DB");
             using (var context = GetDataContext(new SqlCeConnection(_connectionString)))
+            using (context.Connection)
             {
                 _log.Info("Creating clean DB");
                 context.Connection.Close();
@@ -139,6 +140,7 @@ namespace Brarovo.Front.Api.VerifonePaymentPlugin.Storages
         public void SaveOrUpdate(Payment payment)
         {
             using (var context = GetDataContext())
+            using (context.Connection)
             {
                 context.SaveOrUpdate(payment);
             }
@@ -151,6 +153,7 @@ namespace Brarovo.Front.Api.VerifonePaymentPlugin.Storages
         public Payment GetPaymentByTransactionId(Guid transactionId)
         {
             using (var context = GetDataContext())
+            using (context.Connection)
             {
                 return context.GetPaymentByTransactionId(transactionId);
             }

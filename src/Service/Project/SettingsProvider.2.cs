@@ -36,7 +36,7 @@ namespace Brarovo.Front.Api.VerifonePaymentPlugin.Service.Project
                         MerchantSettings.Create(DefaultCashRegisterName, MerchantId, UseEthernetConnection,
                             UseEthernetConnection ? IPAddress : COM)
                     }
-                    : (Settings.Default.MerchantIds.Cast<string>().Select(MerchantSettings.Create) ??
+                    : (Settings.Default.MerchantIds.Cast<string>().Select(MerchantSettings.Create).ToArray() ??
                        Array.Empty<MerchantSettings>());
             }
             catch (Exception e)

@@ -49,7 +49,7 @@ namespace Brarovo.Front.Api.VerifonePaymentPlugin.Service.Project
                 this._cachedMerchantsSettings = !this.UseMultiTerminalMerchantId ? new MerchantSettings[1]
                 {
                     MerchantSettings.Create(this.DefaultCashRegisterName, this.MerchantId, this.UseEthernetConnection, this.UseEthernetConnection ? this.IPAddress : this.COM)
-                } : Settings.Default.MerchantIds.Cast<string>().Select<string, MerchantSettings>(new Func<string, MerchantSettings>(MerchantSettings.Create)) ?? (IEnumerable<MerchantSettings>)Array.Empty<MerchantSettings>();
+                } : Settings.Default.MerchantIds.Cast<string>().Select<string, MerchantSettings>(new Func<string, MerchantSettings>(MerchantSettings.Create)).ToArray() ?? (IEnumerable<MerchantSettings>)Array.Empty<MerchantSettings>();
                 return _cachedMerchantsSettings;
             }
             catch(Exception ex)
