@@ -15,7 +15,7 @@ using Brarovo.Front.Api.VerifonePaymentPlugin.Resources;
 namespace Brarovo.Front.Api.VerifonePaymentPlugin.Service.PaymentProcessor
 {
     partial class VerifonePaymentProcessor
-        {
+    {
         #region ReturnPayment
         /// <summary>
         /// Возвращает платеж.
