@@ -29,8 +29,8 @@ namespace Brarovo.Front.Api.VerifonePaymentPlugin.Service.Project.PosnetAPI
         #endregion
         #region Static Fields
         //Для получения пути для сохранения лога.
-        private static readonly string[] _relativePathToCashServerLogs = { _upThreeLevels, _upThreeLevels, _folderName, "VerifonePaymentPluginLogTerminal.txt" };
-        private const string _upThreeLevels = "..";
+        private static readonly string[] _relativePathToCashServerLogs = { _upOneLevel, _upOneLevel, _folderName, "VerifonePaymentPluginLogTerminal.txt" };
+        private const string _upOneLevel = "..";
         private const string _folderName = "Logs";
 
         #endregion
@@ -39,7 +39,7 @@ namespace Brarovo.Front.Api.VerifonePaymentPlugin.Service.Project.PosnetAPI
         public VerifoneAPI(PosApi posApi, ISettingsProvider settingsProvider, IPluginContextWrapper pluginContext)
         {
             _settingsProvider = settingsProvider;
-            _logPathName = GetPatchSaveLogFromTerminal();
+            _logPathName = GetPathSaveLogFromTerminal();
             _log = pluginContext.Log;
 
             _posApi = posApi;
@@ -109,7 +109,7 @@ namespace Brarovo.Front.Api.VerifonePaymentPlugin.Service.Project.PosnetAPI
                 return false;
             }
 
-            string terminalName = merchantSettings.UseEthernetConnection ? merchantSettings.IpOrCOMConnection : _cOMText + merchantSettings.IpOrCOMConnection;
+            string terminalName = merchantSettings.UseEthernetConnection ? merchantSettings.IpOrCOMConnection : _comText + merchantSettings.IpOrCOMConnection;
 
             if (!_posApi.posOpen(terminalName, _logPathName))
             {
@@ -264,7 +264,7 @@ namespace Brarovo.Front.Api.VerifonePaymentPlugin.Service.Project.PosnetAPI
 
         #region VerifoneAPI Private Methods
 
-        private readonly string _cOMText = "COM";
+        private readonly string _comText = "COM";
         /// <summary>
         /// Закрывает соединение
         /// </summary>
@@ -277,7 +277,7 @@ namespace Brarovo.Front.Api.VerifonePaymentPlugin.Service.Project.PosnetAPI
             return result;
         }
 
-        private static string GetPatchSaveLogFromTerminal()
+        private static string GetPathSaveLogFromTerminal()
         {
             var dataBasePathDirectory = PluginContext.Integration.GetConfigsDirectoryPath();
             var logsPathRelative = Path.Combine(_relativePathToCashServerLogs);

@@ -24,7 +24,7 @@ namespace Brarovo.Front.Api.VerifonePaymentPlugin.Service.Project.PosnetAPI
     /// </summary>
     internal sealed class VerifoneAPI : IDisposable, IVerifoneAPI
     {
-        #region Fileds
+        #region Fields
 
         private readonly ISettingsProvider _settingsProvider;
         private readonly string _logPathName;
@@ -37,8 +37,8 @@ namespace Brarovo.Front.Api.VerifonePaymentPlugin.Service.Project.PosnetAPI
         /// </summary>
         private static readonly string[] _relativePathToCashServerLogs = 
         {
-            _upThreeLevels, 
-            _upThreeLevels,
+            _upOneLevel, 
+            _upOneLevel,
             _folderName, 
             "VerifonePaymentPlugin" + _nameLogTxt
         };
@@ -46,7 +46,7 @@ namespace Brarovo.Front.Api.VerifonePaymentPlugin.Service.Project.PosnetAPI
         private readonly ILog _log;
 
         #region Paths
-        private const string _upThreeLevels = "..";
+        private const string _upOneLevel = "..";
         private const string _folderName = "Logs";
         #endregion
 
@@ -55,7 +55,7 @@ namespace Brarovo.Front.Api.VerifonePaymentPlugin.Service.Project.PosnetAPI
         /// <summary>
         /// Prefixed to a port number when the merchant uses a serial connection.
         /// </summary>
-        private const string _cOMText = "COM";
+        private const string _comText = "COM";
         #endregion
 
         #region Constructor
@@ -65,7 +65,7 @@ namespace Brarovo.Front.Api.VerifonePaymentPlugin.Service.Project.PosnetAPI
 
             // Calls into the static plugin integration, so the plugin context must be available
             // when this object is built.
-            _logPathName = GetPatchSaveLogFromTerminal();
+            _logPathName = GetPathSaveLogFromTerminal();
             _log = pluginContext.Log;
 
             _posApi = posApi;
@@ -143,7 +143,7 @@ namespace Brarovo.Front.Api.VerifonePaymentPlugin.Service.Project.PosnetAPI
             // so a setting of 3 opens COM3.
             var connectionName = merchantSettings.UseEthernetConnection
                                      ? merchantSettings.IpOrCOMConnection
-                                     : _cOMText + merchantSettings.IpOrCOMConnection;
+                                     : _comText + merchantSettings.IpOrCOMConnection;
 
             if (!_posApi.posOpen(connectionName, _logPathName))
             {
@@ -332,7 +332,7 @@ namespace Brarovo.Front.Api.VerifonePaymentPlugin.Service.Project.PosnetAPI
         /// The method of obtaining the name of the path for saving the terminal log 
         /// </summary>
         /// <returns>Return path with file terminal log name</returns>
-        private static string GetPatchSaveLogFromTerminal()
+        private static string GetPathSaveLogFromTerminal()
         {
             var cashServerMainDirPath = PluginContext.Integration.GetConfigsDirectoryPath();
 
