@@ -7,7 +7,7 @@ namespace Brarovo.Front.Api.VerifonePaymentPlugin.Extensions
     /// <summary>
     /// Методы расширения для конвертации
     /// </summary>
-    internal static class ConverExtensions
+    internal static class ConvertExtensions
     {
         private const int ToCoins = 100;
         private const int ToMilliSeconds = 1000;
