@@ -10,7 +10,7 @@ namespace Brarovo.Front.Api.VerifonePaymentPlugin.Interfaces
 {
     internal interface IPaymentManager
     {
-        bool Pay(decimal sum, CardPay.PosApi.Action Action, IViewManager viewManager, IPointOfSale pointOfSale,
+        bool Pay(decimal sum, CardPay.PosApi.Action posApiAction, IViewManager viewManager, IPointOfSale pointOfSale,
             out Models.Result result, out string error);
 
         /// <summary>

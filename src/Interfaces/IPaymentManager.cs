@@ -12,7 +12,7 @@ namespace Brarovo.Front.Api.VerifonePaymentPlugin.Interfaces
 {
     internal interface IPaymentManager
     {
-        bool Pay(decimal sum, CardPay.PosApi.Action Action, IViewManager viewManager, IPointOfSale pointOfSale, out Result result, out string error);
+        bool Pay(decimal sum, CardPay.PosApi.Action posApiAction, IViewManager viewManager, IPointOfSale pointOfSale, out Result result, out string error);
 
         bool Return(decimal sum, CardPay.PosApi.Action posApiAction, Payment payment, IViewManager viewManager, IPointOfSale pointOfSale, out Result result, out string error);
     }

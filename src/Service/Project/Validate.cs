@@ -34,7 +34,7 @@ namespace Brarovo.Front.Api.VerifonePaymentPlugin.Service.Project
         {
             this._log.StartMethod();
             error = string.Empty;
-            var isInvalidConfig = true;
+            var isValidConfig = true;
 
             if (string.IsNullOrEmpty(_settingsProvider.UseEthernetConnection ? _settingsProvider.IPAddress : _settingsProvider.COM))
             {
@@ -65,12 +65,12 @@ namespace Brarovo.Front.Api.VerifonePaymentPlugin.Service.Project
 
             if (!string.IsNullOrEmpty(error))
             {
-                isInvalidConfig = false;
+                isValidConfig = false;
             }
 
-            this._log.FinishMethod("result", isInvalidConfig);
+            this._log.FinishMethod("result", isValidConfig);
 
-            return isInvalidConfig;
+            return isValidConfig;
         }
     }
 }

@@ -14,10 +14,10 @@ namespace Brarovo.Front.Api.VerifonePaymentPlugin.Service.Project.PosnetAPI
         private readonly IVerifoneAPI _baseAPI;
         private readonly ILog _log;
 
-        public DocumentManager(IVerifoneAPI posApi, IPluginContextWrapper pluginContext, ISettingsProvider settingsProvider)
+        public DocumentManager(IVerifoneAPI verifoneAPI, IPluginContextWrapper pluginContext, ISettingsProvider settingsProvider)
         {
             _settingsProvider = settingsProvider;
-            _baseAPI = posApi;
+            _baseAPI = verifoneAPI;
             _log = pluginContext.Log;
         }
 

@@ -23,10 +23,10 @@ namespace Brarovo.Front.Api.VerifonePaymentPlugin.Service.Project.PosnetAPI
         private readonly IVerifoneAPI _baseAPI;
         private readonly ILog _log;
 
-        public DocumentManager(IVerifoneAPI posApi, IPluginContextWrapper pluginContext, ISettingsProvider settingsProvider)
+        public DocumentManager(IVerifoneAPI verifoneAPI, IPluginContextWrapper pluginContext, ISettingsProvider settingsProvider)
         {
             this._settingsProvider = settingsProvider;
-            this._baseAPI = posApi;
+            this._baseAPI = verifoneAPI;
             this._log = pluginContext.Log;
         }
 

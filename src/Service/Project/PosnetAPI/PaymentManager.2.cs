@@ -17,10 +17,10 @@ namespace Brarovo.Front.Api.VerifonePaymentPlugin.Service.Project.PosnetAPI
         private readonly ILog _log;
         private const string _currencyUA = "980";
 
-        public PaymentManager(IVerifoneAPI posApi, ISettingsProvider settingsProvider, IPluginContextWrapper pluginContext)
+        public PaymentManager(IVerifoneAPI verifoneAPI, ISettingsProvider settingsProvider, IPluginContextWrapper pluginContext)
         {
             _settingsProvider = settingsProvider;
-            _baseAPI = posApi;
+            _baseAPI = verifoneAPI;
             _log = pluginContext.Log;
         }
 

@@ -33,10 +33,10 @@ namespace Brarovo.Front.Api.VerifonePaymentPlugin.Service.Project.PosnetAPI
         /// </summary>
         private const string _currencyUA = "980";
 
-        public PaymentManager(IVerifoneAPI posApi, ISettingsProvider settingsProvider, IPluginContextWrapper pluginContext)
+        public PaymentManager(IVerifoneAPI verifoneAPI, ISettingsProvider settingsProvider, IPluginContextWrapper pluginContext)
         {
             this._settingsProvider = settingsProvider;
-            this._baseAPI = posApi;
+            this._baseAPI = verifoneAPI;
             this._log = pluginContext.Log;
         }
 

@@ -15,10 +15,10 @@ namespace Brarovo.Front.Api.VerifonePaymentPlugin.Service.Project.PosnetAPI
         private readonly IVerifoneAPI _baseAPI;
         private readonly ILog _log;
 
-        public ReportManager(IVerifoneAPI posApi, IPluginContextWrapper pluginContext, ISettingsProvider settingsProvider)
+        public ReportManager(IVerifoneAPI verifoneAPI, IPluginContextWrapper pluginContext, ISettingsProvider settingsProvider)
         {
             _settingsProvider = settingsProvider;
-            _baseAPI = posApi;
+            _baseAPI = verifoneAPI;
             _log = pluginContext.Log;
         }
 

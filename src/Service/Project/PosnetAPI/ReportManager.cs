@@ -26,10 +26,10 @@ namespace Brarovo.Front.Api.VerifonePaymentPlugin.Service.Project.PosnetAPI
 
         #region Ctor
 
-        public ReportManager(IVerifoneAPI posApi, IPluginContextWrapper pluginContext, ISettingsProvider settingsProvider)
+        public ReportManager(IVerifoneAPI verifoneAPI, IPluginContextWrapper pluginContext, ISettingsProvider settingsProvider)
         {
             _settingsProvider = settingsProvider;
-            _baseAPI = posApi;
+            _baseAPI = verifoneAPI;
             _log = pluginContext.Log;
         }
         #endregion
