@@ -48,11 +48,11 @@ namespace Brarovo.Front.Api.VerifonePaymentPlugin.Storages
             });
         }
 
-        public Payment GetPaymentByTransactionId(Guid iTransactionId)
+        public Payment GetPaymentByTransactionId(Guid transactionId)
         {
             // Matches on the primary key Id, not on the TransactionId column, and returns null
             // when no row matches.
-            return ExecuteDatabaseOperation(() => PaymentEntities.FirstOrDefault(p => p.Id == iTransactionId));
+            return ExecuteDatabaseOperation(() => PaymentEntities.FirstOrDefault(p => p.Id == transactionId));
         }
 
         private void ExecuteDatabaseOperation(Action action)

@@ -12,7 +12,7 @@ namespace Brarovo.Front.Api.VerifonePaymentPlugin.Service.Project
         private readonly IReportManager _reportManager;
 
         delegate bool DocumentOperation(out Result result, out string error);
-        delegate bool DocumentOperationIVew(IViewManager viewManager, out Result result, out string error);
+        delegate bool DocumentOperationWithView(IViewManager viewManager, out Result result, out string error);
 
         private readonly ILog _log;
 
@@ -66,7 +66,7 @@ namespace Brarovo.Front.Api.VerifonePaymentPlugin.Service.Project
             PluginLog.DebugInfo(_log, "Finished");
         }
 
-        private void Execute(IViewManager viewManager, DocumentOperationIVew operation)
+        private void Execute(IViewManager viewManager, DocumentOperationWithView operation)
         {
             PluginLog.DebugInfo(_log, "Start:: Method.Name is :" + operation.Method.Name);
             if (!operation(viewManager, out var result, out string resultErrorMessage))

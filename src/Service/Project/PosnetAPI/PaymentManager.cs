@@ -162,7 +162,7 @@ namespace Brarovo.Front.Api.VerifonePaymentPlugin.Service.Project.PosnetAPI
                 return merchants[0];
             }
             var merchant = viewManager.ShowChooserPopup("CashRegisterName", merchants,
-                iterator => iterator.TerminalName, null, ButtonWidth.FULL);
+                x => x.TerminalName, null, ButtonWidth.FULL);
 
             if (merchant == null)
             {
