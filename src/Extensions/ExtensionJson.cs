@@ -33,7 +33,7 @@ namespace Brarovo.Front.Api.VerifonePaymentPlugin.Extensions
             }
             try
             {
-                T res = JsonConvert.DeserializeObject<T>(obj, _settings); ;
+                T res = JsonConvert.DeserializeObject<T>(obj, _settings);
                 // The input "null" deserializes to null. The throw sends it to the general catch,
                 // which gives the error "Error: Null DeserializeObject".
                 if (res == null)

@@ -111,8 +111,8 @@ namespace Brarovo.Front.Api.VerifonePaymentPlugin.Extensions
             {
                 // A byte array is shown as hex pairs separated by spaces, so {0x01, 0xAB} gives
                 // "01 AB". Any other object is shown as its type name followed by its JSON.
-                dataString = (data as byte[]) != null
-                    ? BitConverter.ToString(data as byte[]).Replace('-', ' ')
+                dataString = data is byte[] bytes
+                    ? BitConverter.ToString(bytes).Replace('-', ' ')
                     : $"{data.GetType()} is:{Serialize(data)}";
             }
 

@@ -46,10 +46,10 @@ namespace Brarovo.Front.Api.VerifonePaymentPlugin.Service.Project
 
             try
             {
-                this._cachedMerchantsSettings = !this.UseMultiTerminalMerchantId ? new MerchantSettings[1]
+                this._cachedMerchantsSettings = !this.UseMultiTerminalMerchantId ? new[]
                 {
                     MerchantSettings.Create(this.DefaultCashRegisterName, this.MerchantId, this.UseEthernetConnection, this.UseEthernetConnection ? this.IPAddress : this.COM)
-                } : Settings.Default.MerchantIds.Cast<string>().Select<string, MerchantSettings>(new Func<string, MerchantSettings>(MerchantSettings.Create)).ToArray() ?? (IEnumerable<MerchantSettings>)Array.Empty<MerchantSettings>();
+                } : Settings.Default.MerchantIds.Cast<string>().Select(MerchantSettings.Create).ToArray();
                 return _cachedMerchantsSettings;
             }
             catch(Exception ex)
@@ -58,7 +58,7 @@ namespace Brarovo.Front.Api.VerifonePaymentPlugin.Service.Project
                 // localized message instead. Callers therefore see one settings error type, and
                 // the cache stays null.
                 PluginContext.Log.DebugError(ex);
-                throw new PluginSettingsException(Resource.MerchantSettingsCouldNotBeCreated, Array.Empty<object>());
+                throw new PluginSettingsException(Resource.MerchantSettingsCouldNotBeCreated);
             }
         }
     }
