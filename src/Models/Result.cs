@@ -349,11 +349,10 @@ namespace Brarovo.Front.Api.VerifonePaymentPlugin.Models
             // Stays zero when Amount is null, empty or not an integer, so a failed parse still
             // saves a record with amount 0.
             decimal paymentAmount = default(decimal);
-            int intPaymentAmount = 0;
             // Amount holds minor currency units as an integer string. For example, "12345" parses
             // to 12345 and becomes 123.45. A value outside the int range also fails to parse and
             // leaves zero.
-            if (int.TryParse(Amount, out intPaymentAmount))
+            if (int.TryParse(Amount, out var intPaymentAmount))
             {
                 // Dividing by the decimal literal 100m keeps the fractional part, which integer
                 // division would drop.
@@ -367,10 +366,9 @@ namespace Brarovo.Front.Api.VerifonePaymentPlugin.Models
 
             // Uses the default Newtonsoft.Json settings, and the JSON names come from the
             // PaymentCard attributes.
-            string customData = Newtonsoft.Json.JsonConvert.SerializeObject(cardPaymentAdditionalData);
             // With a null context nothing is stored, but the method still logs the record as
             // finished.
-            context?.SetCustomData(customData);
+            context?.SetCustomData(JsonConvert.SerializeObject(cardPaymentAdditionalData));
             log.FinishMethod($"{nameof(cardPaymentAdditionalData)} is", cardPaymentAdditionalData);
         }
         
@@ -402,11 +400,10 @@ namespace Brarovo.Front.Api.VerifonePaymentPlugin.Models
             {
                 // Each line becomes the text of its own left element, in the original order.
                 // XElement escapes XML special characters in the value.
-                System.Xml.Linq.XElement last = new System.Xml.Linq.XElement("left")
+                doc.Add(new System.Xml.Linq.XElement("left")
                 {
                     Value = line
-                };
-                doc.Add(last);
+                });
             }
 
             return new ReceiptSlip { Doc = doc };

@@ -52,12 +52,8 @@ namespace Brarovo.Front.Api.VerifonePaymentPlugin.Service.PaymentProcessor
                 throw new PaymentActionFailedException(error, false);
             }
 
-            //изменение данных в БД.
-            DateTime dateNow = DateTime.Now;
-            Payment removePayment = Payment.RemovePayment(payment, dateNow);
-
-            //запись в бд
-            _storage.SaveOrUpdate(removePayment);
+            //изменение данных в БД и запись в бд
+            _storage.SaveOrUpdate(Payment.RemovePayment(payment, DateTime.Now));
 
             //Вывод чека.
             result.SaveCustomData(context, _log);
