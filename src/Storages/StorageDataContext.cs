@@ -18,8 +18,8 @@ namespace Brarovo.Front.Api.VerifonePaymentPlugin.Storages
     {
         private readonly ILog _log;
 
-        public StorageDataContext(IPluginContextWrapper pluginContext, SqlCeConnection fileOrServerOrConnection)
-            : base(fileOrServerOrConnection)
+        public StorageDataContext(IPluginContextWrapper pluginContext, SqlCeConnection connection)
+            : base(connection)
         {
             _log = pluginContext.Log;
         }
